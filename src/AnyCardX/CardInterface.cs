@@ -474,17 +474,17 @@ namespace AnyCardX
             strbul.Append(string.Format("magicId1: {0}\r\n", myHeadInfo.magicId1));
 
             strbul.Append(string.Format("GateDState: {0}  ", myHeadInfo.GateDState));
-            strbul.Append(string.Format("GateDValue: {0}  ", myHeadInfo.GateDData));
+            strbul.Append(string.Format("GateDValue: {0}  ", (ushort)IPAddress.NetworkToHostOrder((short)myHeadInfo.GateDData)));
             gateLoc = GetGateLocation(myHeadInfo.GateDSite);
             strbul.Append(string.Format("GateDLoc: {0}\r\n", gateLoc));
 
             strbul.Append(string.Format("GateEState: {0}  ", myHeadInfo.GateEState));
-            strbul.Append(string.Format("GateEValue: {0}  ", myHeadInfo.GateEData));
+            strbul.Append(string.Format("GateEValue: {0}  ", (ushort)IPAddress.NetworkToHostOrder((short)myHeadInfo.GateEData)));
             gateLoc = GetGateLocation(myHeadInfo.GateESite);
             strbul.Append(string.Format("GateELoc: {0}\r\n", gateLoc));
 
             strbul.Append(string.Format("GateFState: {0}  ", myHeadInfo.GateFState));
-            strbul.Append(string.Format("GateFValue: {0}  ", myHeadInfo.GateFData));
+            strbul.Append(string.Format("GateFValue: {0}  ", (ushort)IPAddress.NetworkToHostOrder((short)myHeadInfo.GateFData)));
             gateLoc = GetGateLocation(myHeadInfo.GateFSite);
             strbul.Append(string.Format("GateFLoc: {0}\r\n", gateLoc));
 
