@@ -78,7 +78,6 @@ static struct
     int pulser[CHANNELS];
     window sampling[CHANNELS], compensate[CHANNELS], gate[CHANNELS][GATES];
     double gain[CHANNELS], compensate_gain[CHANNELS];
-    int create_point[CHANNELS];
     int encode_mode[ENCODERS], encode_step[ENCODERS], encode_reversed[ENCODERS];
     int32_t encode_count[ENCODERS];
     int beams[GROUPS], elements[GROUPS], apertures[GROUPS];
@@ -225,10 +224,7 @@ int AnyCardX_setCompensateGain(int channel, double value)
 
 int AnyCardX_setCreatePoint(int channel, int value)
 {
-    if (!channel_ok(channel) || (value != 0 && value != 1))
-        return 0;
-    card.create_point[channel] = value;
-    return 1;
+    return channel_ok(channel) && (value == 0 || value == 1);
 }
 
 /* Phased-array groups and focal laws */
