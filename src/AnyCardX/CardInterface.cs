@@ -434,14 +434,14 @@ namespace AnyCardX
             strbul.Append(string.Format("CardType: {0}\r\n", myHeadInfo.CardType));
             int frameIndex = IPAddress.NetworkToHostOrder((int)myHeadInfo.FrameIndex);
             strbul.Append(string.Format("FrameIndex: {0}  ", frameIndex));
-            short dataIndex = IPAddress.NetworkToHostOrder((short)myHeadInfo.ChannelIndex);
-            strbul.Append(string.Format("ChannelIndex: {0}  ", dataIndex));
+            short channelIndex = IPAddress.NetworkToHostOrder((short)myHeadInfo.ChannelIndex);
+            strbul.Append(string.Format("ChannelIndex: {0}  ", channelIndex));
 
             short beam_id = IPAddress.NetworkToHostOrder((short)myHeadInfo.BeamIndex);
             strbul.Append(string.Format("beam_id: {0}  ", beam_id));
 
-            short encode_id = IPAddress.NetworkToHostOrder((short)myHeadInfo.PartIndex);
-            strbul.Append(string.Format("segmentId: {0}\r\n", encode_id));
+            short segmentId = IPAddress.NetworkToHostOrder((short)myHeadInfo.PartIndex);
+            strbul.Append(string.Format("segmentId: {0}\r\n", segmentId));
 
             uint packetCnt = (uint)IPAddress.NetworkToHostOrder((int)myHeadInfo.packetCnt);
             strbul.Append(string.Format("packetCnt: {0}\r\n", packetCnt));
