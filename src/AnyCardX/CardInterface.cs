@@ -510,7 +510,7 @@ namespace AnyCardX
         /// <param name="strobeSite"></param>
         public static float GetGateLocation(uint strobeSite)
         {
-            byte[] siteBytes = BitConverter.GetBytes((uint)IPAddress.NetworkToHostOrder((int)strobeSite));
+            byte[] siteBytes = BitConverter.GetBytes(IPAddress.NetworkToHostOrder((int)strobeSite));
             siteBytes[3] = 0;
             return BitConverter.ToInt32(siteBytes, 0) * 0.01f;
         }
